@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ColorContainer : MonoBehaviour {
+
+	public Color[] colors;
+}
