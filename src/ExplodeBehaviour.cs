@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Experimental.Director;
 
 public class ExplodeBehaviour : StateMachineBehaviour
 {

@@ -101,6 +101,10 @@ public class Game {
         }
     }
 
+    public void ChangeState(GameStateEnum _state) {
+        ChangeState((int)_state);
+    }
+
     public GameState GetCurrentState() {
         return currentState;
     }

@@ -139,8 +139,8 @@ public class SquareSlot
             }
             else
             {
-                // Positive screen delta y maps to down here, the reverse of screen-up.
-                _dir = (_delta.y > 0) ? MoveDir.down : MoveDir.up;
+                // Screen y grows upward while rows grow downward, so a positive delta y is up.
+                _dir = (_delta.y > 0) ? MoveDir.up : MoveDir.down;
             }
         }
     }
@@ -159,7 +159,7 @@ public class SquareSlot
         }
         else
         {
-            moveDir = (_dragSubValue.y > 0) ? MoveDir.down : MoveDir.up;
+            moveDir = (_dragSubValue.y > 0) ? MoveDir.up : MoveDir.down;
         }
 
         Battle.GetInstance().battleMode.DragEnd(this, moveDir);

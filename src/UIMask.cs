@@ -22,7 +22,7 @@ internal class UIMask : MyUIWidget
 	/// _depth is ignored; the depth always comes from the top dialog or just under the dialog
 	/// layer.
 	/// </summary>
-	public void ShowWithDepth(int _depth,EventDelegate.Callback _callBack)
+	public void ShowWithDepth(int _depth,EventDelegate.Callback _callBack = null)
 	{
 		MyUIWidget topDialog = UIManager.GetInstance().PeekDialogLayer();
 		if(topDialog != null )

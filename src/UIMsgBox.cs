@@ -85,7 +85,7 @@ internal class UIMsgBox : MyUIWidget
 		return true;
 	}
 	
-	public void ShowWithAction(string _msg, EventDelegate.Callback _fun)
+	public void ShowWithAction(string _msg, EventDelegate.Callback _fun = null)
 	{
 		MsgStruct tem = new MsgStruct();
 		List<MsgStruct> temList = new List<MsgStruct>();
