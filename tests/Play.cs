@@ -30,6 +30,31 @@ static class Play
         Wait(1);
     }
 
+    // Two small countries, as a config the server could have sent; kept in PlayerPrefs before the start.
+    public const string SmallConfig = "[{\"order\":0,\"rscIndex\":0,\"element\":\"Element0\",\"maxRow\":3,\"maxCol\":3,\"limitTime\":20,\"limitTimeHard\":30,\"season\":0},"
+        + "{\"order\":1,\"rscIndex\":1,\"element\":\"Element1\",\"maxRow\":3,\"maxCol\":4,\"limitTime\":20,\"limitTimeHard\":30,\"season\":1}]";
+
+    public static void BootWith(string _config, int _seed = 1)
+    {
+        string path = Path.GetTempFileName();
+        File.Delete(path);
+        PlayerPrefs.path = path;
+        PlayerPrefs.SetString("MissionConfig", _config);
+        Boot(_seed, NoServer, path);
+    }
+
+    // Enters the country's battle in normal mode from the home map.
+    public static void EnterBattle(int _order)
+    {
+        OpenCountry(_order);
+        Click("UIDialogCountryInfo(Clone)/BtnEnter");
+        Wait(0.5f);
+        Assert.Equal(GameStateEnum.Embattle, Game.GetInstance().currentStateType);
+    }
+
+    public static BattleResult Result { get { return Battle.GetInstance().battleResult; } }
+    public static bool ResultShown { get { return UIManager.GetInstance().uiBattleEnd.IsOpen(); } }
+
     public static void Wait(float _seconds)
     {
         Player.Run(_seconds);
