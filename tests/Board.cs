@@ -16,8 +16,8 @@ class Board
     public static Board Read()
     {
         BattleModeBase mode = Battle.GetInstance().battleMode;
-        SquareSlot[,] slots = mode is BattleModeMatch ? ((BattleModeMatch)mode).squareAboveSlots : ((BattleModeOptimum)mode).squareAboveSlots;
-        List<SquareBullet> bullets = mode is BattleModeMatch ? ((BattleModeMatch)mode).squareBullets : ((BattleModeOptimum)mode).squareBullets;
+        SquareSlot[,] slots = mode is BattleModeMatch ? ((BattleModeMatch)mode).squareAboveSlots : mode is BattleModeOptimum ? ((BattleModeOptimum)mode).squareAboveSlots : ((BattleModeSurvive)mode).squareAboveSlots;
+        List<SquareBullet> bullets = mode is BattleModeMatch ? ((BattleModeMatch)mode).squareBullets : mode is BattleModeOptimum ? ((BattleModeOptimum)mode).squareBullets : ((BattleModeSurvive)mode).squareBullets;
         Board b = new Board { rows = mode.maxRow, cols = mode.maxCol };
         foreach (SquareBullet s in bullets) b.coins.Add(new[] { s.row, s.col, s.value });
         foreach (SquareSlot s in slots)
@@ -31,6 +31,27 @@ class Board
     public int Matched(List<int[]> _coins)
     {
         return targets.Count(t => _coins.Any(c => c[0] == t[0] && c[1] == t[1] && c[2] == t[2]));
+    }
+
+    public int[,] Grid(List<int[]> _coins)
+    {
+        int[,] g = new int[rows, cols];
+        for (int r = 0; r < rows; r++) for (int k = 0; k < cols; k++) g[r, k] = -1;
+        foreach (int[] c in _coins) g[c[0], c[1]] = c[2];
+        return g;
+    }
+
+    // The first move after which the survive board holds a run (or holds none), if there is one.
+    public KeyValuePair<int, MoveDir>? MoveThat(bool _removes)
+    {
+        foreach (MoveDir d in new[] { MoveDir.left, MoveDir.right, MoveDir.up, MoveDir.down })
+        {
+            for (int line = 0; line < (d == MoveDir.left || d == MoveDir.right ? rows : cols); line++)
+            {
+                if ((DataMngr.GetInstance().CheckMatch(Grid(Apply(coins, line, d))).Count > 0) == _removes) return new KeyValuePair<int, MoveDir>(line, d);
+            }
+        }
+        return null;
     }
 
     public bool OnTrap(List<int[]> _coins) { return _coins.Any(c => traps.Contains(c[0] * 100 + c[1])); }
