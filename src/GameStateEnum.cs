@@ -24,5 +24,6 @@ public enum GameStateEnum
 public class GameStateType
 {
     public const int HOME = 2;
-    public const int BATTLE_BEGIN = 4;
+    // A retry begins at level load, so the last try's panel and pieces go and a fresh board is built.
+    public const int BATTLE_BEGIN = 3;
 }

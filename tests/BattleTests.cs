@@ -43,6 +43,7 @@ public class BattleTests
         Play.Click("BtnAgain");
         Play.Wait(0.5f);
         b = Board.Read();
+        Assert.Equal(b.rows * b.cols + 3, Play.Find("BattleFieldRoot").transform.childCount);
         Board.PlayMoves(b.Solve(s => b.Matched(s) == 3));
         Play.Wait(1.5f);
         Assert.Equal(BattleResult.Complete, Play.Result);
