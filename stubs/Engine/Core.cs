@@ -43,8 +43,6 @@ namespace UnityEngine
         }
 
         public static void DontDestroyOnLoad(Object _target) { }
-
-        public override string ToString() { return name; }
     }
 
     public class ScriptableObject : Object { }
@@ -56,8 +54,6 @@ namespace UnityEngine
         internal bool destroyed;
         internal int serial;
         bool active = true;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string _name) : this(_name, true) { }
 
@@ -177,7 +173,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return gameObject.GetComponentsInChildren<T>(); }
-        public void SendMessage(string _method, object _value = null) { gameObject.SendMessage(_method, _value); }
     }
 
     public class Behaviour : Component
@@ -261,11 +256,6 @@ namespace UnityEngine
             }
             return c;
         }
-
-        public void StopAllCoroutines()
-        {
-            Player.coroutines.RemoveAll(c => c.owner == this);
-        }
     }
 
     public class Transform : Component
@@ -309,7 +299,6 @@ namespace UnityEngine
         static float Div(float a, float b) { return b == 0 ? a : a / b; }
 
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int _index) { return children[_index]; }
 
         public Vector3 localEulerAngles
         {
@@ -341,8 +330,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 _p)
         {
@@ -393,8 +380,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform Find(string _path) { return FindChild(_path); }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

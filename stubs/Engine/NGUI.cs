@@ -144,18 +144,12 @@ public class UIGrid : MonoBehaviour { }
 
 public class UIButton : MonoBehaviour
 {
-    public static UIButton current;
     public List<EventDelegate> onClick = new List<EventDelegate>();
     public Color defaultColor = Color.white;
     public Color hover = Color.white;
     public Color pressed = Color.white;
 
-    void OnClick()
-    {
-        current = this;
-        EventDelegate.Execute(onClick);
-        current = null;
-    }
+    void OnClick() { EventDelegate.Execute(onClick); }
 }
 
 public class UIEventTrigger : MonoBehaviour
@@ -202,7 +196,6 @@ public class UIToggle : MonoBehaviour
 
 public class UIProgressBar : MonoBehaviour
 {
-    public static UIProgressBar current;
     public List<EventDelegate> onChange = new List<EventDelegate>();
     float mValue = 1f;
     UIWidget mForeground;
@@ -213,16 +206,13 @@ public class UIProgressBar : MonoBehaviour
         set
         {
             mValue = Mathf.Clamp01(value);
-            current = this;
             EventDelegate.Execute(onChange);
-            current = null;
         }
     }
 
     public UIWidget foregroundWidget
     {
         get { return mForeground ?? (mForeground = transform.FindChild("Foreground").GetComponent<UISprite>()); }
-        set { mForeground = value; }
     }
 }
 
@@ -250,7 +240,6 @@ public class UICamera : MonoBehaviour
     public class MouseOrTouch
     {
         public Vector2 pos;
-        public Vector2 delta;
     }
 
     public static MouseOrTouch currentTouch = new MouseOrTouch();
@@ -296,7 +285,7 @@ public static class NGUITools
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
+    public enum Method { Linear, BounceOut }
     public enum Style { Once, Loop, PingPong }
 
     public Method method = Method.Linear;

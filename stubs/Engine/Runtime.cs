@@ -16,18 +16,16 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float timeSinceLevelLoad { get { return time; } }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Debug
     {
         public static TextWriter output = Console.Out;
         public static void Log(object _message) { output.WriteLine(_message); }
-        public static void LogWarning(object _message) { output.WriteLine("Warning: " + _message); }
         public static void LogError(object _message) { output.WriteLine("Error: " + _message); }
     }
 
-    public enum KeyCode { None, Escape, Return, Space, Backspace }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {
@@ -42,8 +40,8 @@ namespace UnityEngine
     }
 
     public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English, Unknown }
-    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -216,7 +214,6 @@ namespace UnityEngine
         public Material material
         {
             get { return mMaterial ?? (mMaterial = new Material { renderQueue = shared.renderQueue }); }
-            set { mMaterial = value; }
         }
         public int sortingLayerID;
         public int sortingOrder;
