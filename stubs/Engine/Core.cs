@@ -178,7 +178,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
-        internal bool awoken, started;
+        internal bool awoken, started, detached;
     }
 
     public class YieldInstruction { }
@@ -218,21 +218,10 @@ namespace UnityEngine
             done = true;
         }
 
+        // WWW is done when made, so only a wait for seconds holds a coroutine past the next frame.
         internal bool Ready()
         {
-            if (waitFor is WaitForSeconds)
-            {
-                return Time.time >= waitUntil;
-            }
-            if (waitFor is WWW)
-            {
-                return ((WWW)waitFor).isDone;
-            }
-            if (waitFor is Coroutine)
-            {
-                return ((Coroutine)waitFor).done;
-            }
-            return true;
+            return !(waitFor is WaitForSeconds) || Time.time >= waitUntil;
         }
     }
 
