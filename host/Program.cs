@@ -79,8 +79,9 @@ public static class Startup
         _out.WriteLine("> " + _line.Trim());
         try
         {
-            GameObject go = w.Length > 1 && w[0] != "wait" && w[0] != "key" ? Player.Find(w[1]) : null;
-            if (go == null && w.Length > 1 && w[0] != "wait" && w[0] != "key")
+            bool named = w.Length > 1 && w[0] != "wait" && w[0] != "key";
+            GameObject go = named ? Player.Find(w[1]) : null;
+            if (named && go == null)
             {
                 _out.WriteLine("no active object " + w[1]);
                 return;

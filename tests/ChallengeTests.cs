@@ -68,7 +68,8 @@ public class ChallengeTests
         {
             Board b = Board.Read();
             var move = b.MoveThat(true);
-            Board.Swipe((move ?? b.MoveThat(false)).Value.Key, (move ?? b.MoveThat(false)).Value.Value);
+            var swipe = (move ?? b.MoveThat(false)).Value;
+            Board.Swipe(swipe.Key, swipe.Value);
             int removed = b.coins.Count - Board.Read().coins.Count;
             Play.Wait(1.5f);
             if (move != null) return removed;

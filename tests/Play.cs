@@ -24,8 +24,7 @@ static class Play
             t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(t));
         }
         typeof(UIManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        prefs = _prefs ?? Path.GetTempFileName();
-        if (_prefs == null) File.Delete(prefs);
+        prefs = _prefs ?? FreshPrefs();
         Startup.Boot(_server, _seed, prefs);
         Wait(1);
     }
@@ -36,8 +35,7 @@ static class Play
 
     public static void BootWith(string _config, int _seed = 1)
     {
-        string path = Path.GetTempFileName();
-        File.Delete(path);
+        string path = FreshPrefs();
         PlayerPrefs.path = path;
         PlayerPrefs.SetString("MissionConfig", _config);
         Boot(_seed, NoServer, path);
@@ -54,6 +52,13 @@ static class Play
 
     public static BattleResult Result { get { return Battle.GetInstance().battleResult; } }
     public static bool ResultShown { get { return UIManager.GetInstance().uiBattleEnd.IsOpen(); } }
+
+    static string FreshPrefs()
+    {
+        string path = Path.GetTempFileName();
+        File.Delete(path);
+        return path;
+    }
 
     public static void Wait(float _seconds)
     {
