@@ -177,9 +177,9 @@ public class BattleModeMatch : BattleModeBase
 
 			SquareBomb bomb = Battle.GetInstance().bombPool.New();
 			bomb.ChangeParent(s.slotGo);
-			// A bomb is keyed by row and column concatenated, e.g. "12". For grids over 10 wide,
-			// 1,12 and 11,2 produce the same key.
-			bomb.SetSlotData(string.Format("{0}{1}", s.row, s.col));
+			// A bomb is keyed by row and column with a separator, e.g. "1_2", so 1,12 and 11,2
+			// differ.
+			bomb.SetSlotData(string.Format("{0}_{1}", s.row, s.col));
 			bomb.Active();
 
 			squareBombs.Add(bomb);
@@ -209,7 +209,7 @@ public class BattleModeMatch : BattleModeBase
 				if (squareAboveSlots[squareBullets[j].row, squareBullets[j].col].slotType == SlotType.Trap) {
 					SquareBomb s = squareBombs.Find(
 						delegate(SquareBomb _s) {
-							return _s.slotData == string.Format("{0}{1}", squareBullets[j].row, squareBullets[j].col);
+							return _s.slotData == string.Format("{0}_{1}", squareBullets[j].row, squareBullets[j].col);
 						});
 					s.isTrigger = true;
 					triggerBomb = true;

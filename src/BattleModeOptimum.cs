@@ -195,7 +195,7 @@ public class BattleModeOptimum : BattleModeBase
 
 		SquareBomb bomb = Battle.GetInstance().bombPool.New();
 		bomb.ChangeParent(s.slotGo);
-		bomb.SetSlotData(string.Format("{0}{1}", s.row, s.col));
+		bomb.SetSlotData(string.Format("{0}_{1}", s.row, s.col));
 		bomb.Active();
 		squareBomb = bomb;
 
@@ -217,6 +217,11 @@ public class BattleModeOptimum : BattleModeBase
 				_slot.Recall();
 			}
 			squareAboveSlots = null;
+		}
+
+		if (squareBomb != null) {
+			Battle.GetInstance().bombPool.Recall(squareBomb);
+			squareBomb = null;
 		}
 	}
 

@@ -308,10 +308,9 @@ public class BattleModeSurvive : BattleModeBase
             // Walks backwards so RemoveAt does not skip the next element.
             for (int i = squareBullets.Count - 1; i >= 0; i--)
             {
-                // Key is row digits followed by col digits, so it is ambiguous once either reaches
-                // 10 (1,11 and 11,1 both give "111"). It must match the keys DataMngr.CheckMatch
+                // Key is row, a separator, then col. It must match the keys DataMngr.CheckMatch
                 // builds.
-                string removeKey = squareBullets[i].row.ToString() + squareBullets[i].col.ToString();
+                string removeKey = squareBullets[i].row.ToString() + "_" + squareBullets[i].col.ToString();
                 if (removeList.ContainsKey(removeKey))
                 {
                     // The bullet is recalled to the pool by RemoveCallBack only after its coin

@@ -29,6 +29,7 @@ public enum MissionStatus
 {
     Lock,
     Passing,
+    PassedNormal,
     PassedHard,
 }
 

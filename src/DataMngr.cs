@@ -158,7 +158,7 @@ class DataMngr : Subject {
         else {  // 简单模式未通关
             // 已经通关的关卡
             if (playerInfo.normalPassed >= _order) {
-                return MissionStatus.PassedHard;
+                return MissionStatus.PassedNormal;
             }
             else if (playerInfo.normalPassed + 1 == _order) { // 正在进行的关卡
                 return MissionStatus.Passing;
@@ -243,7 +243,7 @@ class DataMngr : Subject {
     /// </summary>
     public int[,] GenDataForBattleChase(int _maxRow, int _maxCol) {
         // 生成棋局
-        int[,] data = new int[_maxRow, _maxCol];
+        int[,] data = GenEmptyData(_maxRow, _maxCol);
 
         for (int i = 0; i < _maxRow; ++i) {
             for (int k = 0; k < _maxCol; ++k) {
@@ -259,7 +259,7 @@ class DataMngr : Subject {
 
     // 生成数据
     public int[,] GenDataForBattleSurvive(int _maxRow, int _maxCol, int _amount) {
-        int[,] data = new int[_maxRow, _maxCol];
+        int[,] data = GenEmptyData(_maxRow, _maxCol);
         int _currentAmount = 0;
 
         for (int i = 0; i < _maxRow; i++) {
@@ -276,6 +276,17 @@ class DataMngr : Subject {
             }
         }
 
+        return data;
+    }
+
+    // Cells not filled yet are empty (-1), so they make no run with the cell being rolled.
+    private int[,] GenEmptyData(int _maxRow, int _maxCol) {
+        int[,] data = new int[_maxRow, _maxCol];
+        for (int i = 0; i < _maxRow; i++) {
+            for (int j = 0; j < _maxCol; j++) {
+                data[i, j] = -1;
+            }
+        }
         return data;
     }
 
@@ -405,10 +416,8 @@ class DataMngr : Subject {
     }
 
     private void CheckRight(int[,] _data, int _row, int _col, int _type, Hashtable _tabel) {
-        // The key just joins row and column digits, so once there are more than ten of either, for
-        // example row 1 col 12 and row 11 col 2, both give "112": Add then throws, or the result
-        // drops one of them.
-        _tabel.Add(_row.ToString() + _col.ToString(), new CoordinateData(_row, _col));
+        // The key is row and column with a separator, so row 1 col 12 and row 11 col 2 differ.
+        _tabel.Add(_row.ToString() + "_" + _col.ToString(), new CoordinateData(_row, _col));
         int _right = _col + 1;
         if (_right < _data.GetLength(1)) {
             int _nextNum = _data[_row, _right];
@@ -420,7 +429,7 @@ class DataMngr : Subject {
     }
 
     private void CheckDown(int[,] _data, int _row, int _col, int _type, Hashtable _tabel) {
-        _tabel.Add(_row.ToString() + _col.ToString(), new CoordinateData(_row, _col));
+        _tabel.Add(_row.ToString() + "_" + _col.ToString(), new CoordinateData(_row, _col));
         int _down = _row + 1;
         if (_down < _data.GetLength(0)) {
             int _nextNum = _data[_down, _col];

@@ -74,7 +74,7 @@ public class Game {
         // 统一处理发送
         if (currentCoin != DataMngr.GetInstance().playerInfo.coin) {
             if (observerCoin != null) {
-                observerCoin(currentCoin);
+                observerCoin(DataMngr.GetInstance().playerInfo.coin);
             }
             currentCoin = DataMngr.GetInstance().playerInfo.coin;
         }

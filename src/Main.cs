@@ -81,8 +81,8 @@ public class Main : MonoBehaviour {
     }
 
     /// <summary>
-    /// Any network error gives 0, which the caller takes as a failed check; a reply that is not a
-    /// number throws in int.Parse, and the callback is then never called.
+    /// Any network error, or a reply that is not a number, gives 0, which the caller takes as a
+    /// failed check.
     /// </summary>
     IEnumerator CheckConfigVersionAction(System.Action<int> _callback) {
         WWW www = new WWW(GlobalMngr.GetInstance().serverURL + "CheckConfigVersion.php");
@@ -90,7 +90,7 @@ public class Main : MonoBehaviour {
 
         int content = 0;
         if (string.IsNullOrEmpty(www.error)) {
-            content = int.Parse(www.text.Trim());
+            int.TryParse(www.text.Trim(), out content);
         }
         else {
             content = 0;

@@ -42,8 +42,9 @@ public class MyAds : MonoBehaviour {
         }
     }
 
-    public void ShowRewardedAd()
+    public void ShowRewardedAd(Action<bool> _callback)
     {
+        adsCallBack = _callback;
         if (Advertisement.IsReady("rewardedVideo"))
         {
 

@@ -34,9 +34,9 @@ public class SquareLine
 
         line.transform.localPosition = _start;
         lineRenderer.SetVertexCount(2);
-        // Vertices are local to the line object placed at _start. Vertex 1 = _end - _start; vertex
-        // 0 is Vector3.one, not the origin.
-        lineRenderer.SetPosition(0, Vector3.one);
+        // Vertices are local to the line object placed at _start: vertex 0 is the origin, vertex 1
+        // is _end - _start.
+        lineRenderer.SetPosition(0, Vector3.zero);
         lineRenderer.SetPosition(1, _end - _start);
     }
 

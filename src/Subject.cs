@@ -99,12 +99,13 @@ class Subject
                     continue;
                 }
 
-                notifyList[j].valid = false;
-
                 for (LinkedListNode<Observer> node = observerList.First; node != null; node = node.Next)
                 {
                     node.Value.OnNotify(notifyList[j].eventId, notifyList[j].eventParam, this);
                 }
+
+                // Freed after its dispatch, so a Notify from OnNotify takes another slot.
+                notifyList[j].valid = false;
             }
         }
 

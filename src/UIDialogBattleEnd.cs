@@ -92,11 +92,10 @@ class UIDialogBattleEnd : MyUIWidget
             return;
         }
 
-        // currentCountry advances before the heart check, so the ad handler shows info for the new
-        // country.
+        // currentCountry advances only once the next country's info shows; at zero hearts the ad
+        // handler advances it.
         int orderCountry = Battle.GetInstance().currentCountry.order + 1;
         CountryData nextCountry = DataMngr.GetInstance().allCountryData[orderCountry];
-        Battle.GetInstance().currentCountry = nextCountry;
 
         if (DataMngr.GetInstance().playerInfo.heart <= 0)
         {
@@ -104,6 +103,7 @@ class UIDialogBattleEnd : MyUIWidget
             return;
         }
 
+        Battle.GetInstance().currentCountry = nextCountry;
         HideSelf();
         UIManager.GetInstance().uiDialogCountryInfo.ShowDialogCountryInfo(nextCountry);
     }
@@ -328,7 +328,7 @@ class UIDialogBattleEnd : MyUIWidget
     }
 
     /// <summary>
-    /// Shows info for currentCountry, which OnClickBtnNext already advanced.
+    /// Advances currentCountry to the next country and shows its info.
     /// </summary>
     private void HandleToNextLevelInfo(bool _complete)
     {
@@ -336,6 +336,7 @@ class UIDialogBattleEnd : MyUIWidget
         {
             Debug.Log("The ad was successfully shown.");
             DataMngr.GetInstance().ChangePlayerHeart(1);
+            Battle.GetInstance().currentCountry = DataMngr.GetInstance().allCountryData[Battle.GetInstance().currentCountry.order + 1];
             HideSelf();
             UIManager.GetInstance().uiDialogCountryInfo.ShowDialogCountryInfo(Battle.GetInstance().currentCountry);
         }

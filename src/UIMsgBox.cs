@@ -41,6 +41,8 @@ public class MsgData
 		// The box hides before the callback runs, so a callback that opens another message box is
 		// not hidden straight away.
 		UIManager.GetInstance().uiMsgBox.HideSelf();
+		// A choice closes the box, so its exit callback goes too, before the choice may set a new one.
+		UIManager.GetInstance().uiMsgBox.exitCallback = null;
 		if(mMsgData.mCallBack != null)
 		{
 			mMsgData.mCallBack();

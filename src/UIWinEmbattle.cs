@@ -87,7 +87,7 @@ internal class UIWinEmbattle : MyUIWidget
 		if(Battle.GetInstance().battleMode is BattleModeOptimum)
 		{
 			// Stored as the exit callback too, so both the confirm button and the box's exit
-			// button run the same state change.
+			// button run the same state change; either one clears it.
 			UIManager.GetInstance().uiMsgBox.exitCallback = () =>{Game.GetInstance().ChangeState(6);};
 			UIManager.GetInstance().uiMsgBox.ShowWithAction(tip, UIManager.GetInstance().uiMsgBox.exitCallback);
 		}

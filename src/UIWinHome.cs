@@ -26,6 +26,7 @@ class UIWinHome : MyUIWidget
     private UISprite arrow;
     private UISprite arrowTutorial;
     private MapNode focusMapNode;
+    private SquareLine pathLine;
     public UIToggle toggleRecord;
     //拖动circle
     private float dragDuration;
@@ -344,7 +345,12 @@ class UIWinHome : MyUIWidget
     }
     void DrawPathLine()
     {
-        SquareLine squareLine = Game.GetInstance().linePool.New();
+        // The line is taken once and drawn again on each show.
+        if (pathLine == null)
+        {
+            pathLine = Game.GetInstance().linePool.New();
+        }
+        SquareLine squareLine = pathLine;
         squareLine.ChangeParent(circle);
 
         squareLine.SetLineRenderQueue(3000);

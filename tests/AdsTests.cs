@@ -39,6 +39,11 @@ public class AdsTests
         Play.Click("BtnAds");
         Play.Click(Confirm);
         Assert.Equal(Play.Tr("ui_tips_17"), Play.Tip);
+        // The Unity Ads path hands its result to its own caller.
+        Vungle.standInAvailable = true;
+        bool viewed = true;
+        MyAds.myAds.ShowRewardedAd(r => viewed = r);
+        Assert.False(viewed);
 
         // Hearts stay between 0 and the maximum.
         DataMngr.GetInstance().ChangePlayerHeart(5);

@@ -133,6 +133,16 @@ public class BattleTests
         Board.PlayMoves(b.Solve(s => b.Matched(s) == b.targets.Count));
         Play.Wait(1.5f);
 
+        // With no hearts, Next offers an ad; declined, the dialog stays on this country.
+        DataMngr.GetInstance().ChangePlayerHeart(-9);
+        Play.Click("BtnNext");
+        Play.Click("UIMsgBox(Clone)/BtnExit");
+        Play.Click("BtnNext");
+        Assert.Equal(Play.Tr("ui_tips_06"), Play.Message);
+        Play.Click("UIMsgBox(Clone)/BtnExit");
+        Assert.Equal(0, Battle.GetInstance().currentCountry.order);
+        DataMngr.GetInstance().ChangePlayerHeart(2);
+
         // Next opens the next country's info; passing the last one raises the heart limit.
         Play.Click("BtnNext");
         Assert.False(Play.ResultShown);

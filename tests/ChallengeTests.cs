@@ -143,7 +143,7 @@ public class ChallengeTests
         };
         // Runs of three or more in a row or a column; empty cells never make one.
         var runs = data.CheckMatch(g);
-        Assert.Equal(new[] { "00", "01", "02", "03", "10", "13", "20", "22", "23", "30", "32", "33", "40", "42", "43", "44" }.Where(k => k != "40").OrderBy(k => k),
+        Assert.Equal(new[] { "0_0", "0_1", "0_2", "0_3", "1_0", "1_3", "2_0", "2_2", "2_3", "3_0", "3_2", "3_3", "4_2", "4_3", "4_4" }.OrderBy(k => k),
             runs.Keys.OrderBy(k => k));
         Assert.Empty(data.CheckMatch(new int[,] { { 1, 1, -1 }, { -1, -1, -1 }, { 1, 2, 1 } }));
 
@@ -159,5 +159,8 @@ public class ChallengeTests
         int[,] start = data.GenDataForBattleSurvive(6, 7, 14);
         Assert.Equal(14, start.Cast<int>().Count(v => v != -1));
         Assert.Empty(data.CheckMatch(start));
+        // Cells not rolled yet make no run, so type 0 can open a board too.
+        Assert.Contains(0, Enumerable.Range(0, 60).Select(i => data.GenDataForBattleChase(3, 3)[0, 0]));
+        Assert.Contains(0, Enumerable.Range(0, 200).Select(i => data.GenDataForBattleSurvive(3, 3, 9)[0, 0]));
     }
 }

@@ -47,6 +47,18 @@ public class CoreTests
         Assert.Equal(new object[] { 2, 1, 0, 3 }, heart.got);
         Assert.Single(passed.got);
         Assert.False(subject.IsRegistered(passed));
+
+        // A notification sent from a handler waits its turn; the rest still get the one handed out.
+        Listener first = new Listener(), second = new Listener();
+        first.handler = (p, s) => { first.got.Add(p); if ((int)p == 6) subject.SendMsg(UIMsgEnum.PLAYER_HEART, 7); };
+        subject.RegisterObserver(first);
+        subject.RegisterObserver(second);
+        first.Listen((int)GameEvent.ChangeHeart);
+        second.Listen((int)GameEvent.ChangeHeart);
+        subject.SendMsg(UIMsgEnum.PLAYER_HEART, 6);
+        subject.Update();
+        subject.Update();
+        Assert.Equal(new object[] { 6, 7 }, second.got);
     }
 
     [Fact]

@@ -20,6 +20,13 @@ public class HomeTests
         Assert.True(Play.Profile.coin == 100 && Play.Profile.heart == 3 && Play.Profile.maxHearts == 3);
         Assert.True(Play.Profile.normalPassed == -1 && Play.Profile.hardPassed == -1 && Play.Profile.allRecords.Count == 0);
         Assert.True(DataMngr.GetInstance().firstTime);
+
+        // Coin observers are told the new total.
+        int told = -1;
+        Game.GetInstance().observerCoin += c => told = c;
+        Game.GetInstance().ChangeCoin(5);
+        Play.Wait(0.1f);
+        Assert.Equal(105, told);
     }
 
     [Fact]
@@ -105,7 +112,7 @@ public class HomeTests
         DataMngr data = DataMngr.GetInstance();
         int last = data.allCountryData.Count - 1;
         Play.Profile.normalPassed = 1;
-        Assert.Equal(new[] { MissionStatus.PassedHard, MissionStatus.PassedHard, MissionStatus.Passing, MissionStatus.Lock },
+        Assert.Equal(new[] { MissionStatus.PassedNormal, MissionStatus.PassedNormal, MissionStatus.Passing, MissionStatus.Lock },
             new[] { data.GetMissionStatus(0), data.GetMissionStatus(1), data.GetMissionStatus(2), data.GetMissionStatus(3) });
         // After the last country, the hard progress decides.
         Play.Profile.normalPassed = last;

@@ -64,7 +64,10 @@ public class ProfileTests
             Assert.Equal(3, DataMngr.GetInstance().allCountryData[0].maxRow);
             Assert.False(Play.Shown("MapNode2"));
 
-            // Offline, the start goes on with what it has.
+            // Offline, or with a reply that is no version, the start goes on with what it has.
+            File.WriteAllText(Path.Combine(data, "version.txt"), "<html>error</html>");
+            Play.Boot(1, url, prefs);
+            Assert.Equal(2, PlayerPrefs.GetInt("ConfigVersion"));
             Play.Boot(1, Play.NoServer, prefs);
             Assert.Equal(2, DataMngr.GetInstance().allCountryData.Count);
             Assert.Equal(GameStateEnum.Home, Game.GetInstance().currentStateType);

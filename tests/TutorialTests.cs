@@ -81,5 +81,12 @@ public class TutorialTests
         Play.Wait(0.5f);
         Assert.Equal(GameStateEnum.Home, Game.GetInstance().currentStateType);
         Assert.Equal(3, Play.Profile.heart);
+
+        // A later box's exit button only closes that box.
+        Play.EnterBattle(0);
+        Play.Click("UIWinEmbattle(Clone)/BtnExit");
+        Play.Click("UIMsgBox(Clone)/BtnExit");
+        Play.Wait(0.5f);
+        Assert.Equal(GameStateEnum.Embattle, Game.GetInstance().currentStateType);
     }
 }
