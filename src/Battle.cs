@@ -47,7 +47,7 @@ public class Battle
         matchEffectPool = new MyPool<SquareMatchEffect>(4, InitPoolMatchEffect, RecallPoolMatchEffect);
 
         // The battle state is entered only after the pools exist.
-        Game.GetInstance().ChangeState(GameState.battleIng);
+        Game.GetInstance().ChangeState(GameStateEnum.BattleBegin);
     }
 
     void Start()

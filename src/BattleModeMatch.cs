@@ -103,7 +103,7 @@ public class BattleModeMatch : BattleModeBase
 
 		GenSquareSlots ();
 
-		Game.GetInstance ().ChangeState (GameStateEnum.EmbattleStart);
+		Game.GetInstance ().ChangeState (GameStateEnum.Embattle);
 
 		SetSeason (countryData.season);
 	}

@@ -88,7 +88,7 @@ public class BattleModeOptimum : BattleModeBase
 
 		UIManager.GetInstance ().uiMsgBox.exitCallback = delegate {
 			UIManager.GetInstance ().uiWinEmbattle.HideSelf ();
-			Game.GetInstance ().ChangeState (GameStateEnum.LevelChoice);
+			Game.GetInstance ().ChangeState (GameStateEnum.Home);
 		};
 		UIManager.GetInstance ().uiMsgBox.ShowWithAction (UIManager.GetInstance ().myText.GetText("ui_tutorial_3"),
 		                                                   UIManager.GetInstance ().uiMsgBox.exitCallback);
@@ -109,7 +109,7 @@ public class BattleModeOptimum : BattleModeBase
 
 		GenSquareSlots ();
 
-		Game.GetInstance ().ChangeState (GameStateEnum.EmbattleStart);
+		Game.GetInstance ().ChangeState (GameStateEnum.Embattle);
 
 		SetSeason (countryData.season);
 	}

@@ -57,7 +57,7 @@ public class BattleModeSurvive : BattleModeBase
         if (timeCounter >= Battle.GetInstance().surviveTime)
         {
             Battle.GetInstance().battleResult = BattleResult.TimeIsUp;
-            Game.GetInstance().ChangeState(GameStateEnum.EmbattleOver);
+            Game.GetInstance().ChangeState(GameStateEnum.BattleEnd);
         }
         else
         {
@@ -415,7 +415,7 @@ public class BattleModeSurvive : BattleModeBase
         if (squareBullets.Count == maxRow * maxCol)
         {
             Battle.GetInstance().battleResult = BattleResult.GameOver;
-            Game.GetInstance().ChangeState(GameStateEnum.EmbattleOver);
+            Game.GetInstance().ChangeState(GameStateEnum.BattleEnd);
         }
     }
 

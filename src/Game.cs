@@ -58,7 +58,7 @@ public class Game {
         linePool = new MyPool<SquareLine>(15, InitPoolLine, RecallPoolLine);
 
         // Goes straight to Login; the check-update state is entered earlier from Intro.
-        GetInstance().ChangeState((int)GameStateEnum.Login);
+        GetInstance().ChangeState(GameStateEnum.Login);
     }
 
 

@@ -5,10 +5,6 @@ using UnityEngine;
 /// </summary>
 public class GameState
 {
-    // Slots entered by int: battle begin after the pools exist, level load for the help button.
-    public const int battleIng = 4;
-    public const int GameCustom = 3;
-
     public virtual void Begin()
     {
 

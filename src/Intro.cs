@@ -23,7 +23,7 @@ public class Intro : MonoBehaviour {
         GameObject obj = Instantiate(Resources.Load("Scene/Seasons")) as GameObject;
 
 
-        Game.GetInstance().ChangeState((int)GameStateEnum.CheckUpdate);
+        Game.GetInstance().ChangeState(GameStateEnum.CheckUpdate);
     }
 
     // Update is called once per frame

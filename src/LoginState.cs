@@ -5,6 +5,6 @@ public class LoginState : GameState
     public override void Begin()
     {
         // Goes straight to HOME with no other step.
-        Game.GetInstance().ChangeState(GameStateType.HOME);
+        Game.GetInstance().ChangeState(GameStateEnum.Home);
     }
 }

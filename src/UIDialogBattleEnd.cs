@@ -55,9 +55,10 @@ class UIDialogBattleEnd : MyUIWidget
         }
 
         UIManager.GetInstance().uiWinEmbattle.HideSelf();
-        // Retry always restarts in Match mode, whatever mode just ended.
+        // Retry always restarts in Match mode, whatever mode just ended. It begins at level load, so
+        // the last try's pieces go and a fresh board is built.
         Battle.GetInstance().battleModeType = BattleModeType.Match;
-        Game.GetInstance().ChangeState(GameStateType.BATTLE_BEGIN);
+        Game.GetInstance().ChangeState(GameStateEnum.Battle);
         HideSelf();
     }
 
@@ -111,7 +112,7 @@ class UIDialogBattleEnd : MyUIWidget
     private void OnClickBtnExit()
     {
         UIManager.GetInstance().uiWinEmbattle.HideSelf();
-        Game.GetInstance().ChangeState(GameStateType.HOME);
+        Game.GetInstance().ChangeState(GameStateEnum.Home);
         HideSelf();
     }
 
@@ -313,7 +314,7 @@ class UIDialogBattleEnd : MyUIWidget
                 UIManager.GetInstance().uiWinEmbattle.HideSelf();
             }
             Battle.GetInstance().battleModeType = BattleModeType.Match;
-            Game.GetInstance().ChangeState(GameStateType.BATTLE_BEGIN);
+            Game.GetInstance().ChangeState(GameStateEnum.Battle);
         }
         else
         {
@@ -353,7 +354,7 @@ class UIDialogBattleEnd : MyUIWidget
     private void SkipToChallengeMode()
     {
         HideSelf();
-        Game.GetInstance().ChangeState(GameStateType.HOME);
+        Game.GetInstance().ChangeState(GameStateEnum.Home);
         UIManager.GetInstance().uiDialogChallengeInfo.ShowSelf();
     }
 }

@@ -193,7 +193,7 @@ internal class UIDialogCountryInfo : MyUIWidget
 		// Leaving from outside the home screen goes back to the map.
 		if(Game.GetInstance().currentStateType != GameStateEnum.Home)
 		{
-			Game.GetInstance().ChangeState(GameStateEnum.Map);
+			Game.GetInstance().ChangeState(GameStateEnum.Home);
 		}
 	}
 	

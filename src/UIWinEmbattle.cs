@@ -63,7 +63,7 @@ internal class UIWinEmbattle : MyUIWidget
 	{
 		if(Battle.GetInstance().battleMode is BattleModeOptimum)
 		{
-			Game.GetInstance().ChangeState(6);
+			Game.GetInstance().ChangeState(GameStateEnum.BattleEnd);
 		}
 	}
 		
@@ -88,7 +88,7 @@ internal class UIWinEmbattle : MyUIWidget
 		{
 			// Stored as the exit callback too, so both the confirm button and the box's exit
 			// button run the same state change; either one clears it.
-			UIManager.GetInstance().uiMsgBox.exitCallback = () =>{Game.GetInstance().ChangeState(6);};
+			UIManager.GetInstance().uiMsgBox.exitCallback = () =>{Game.GetInstance().ChangeState(GameStateEnum.BattleEnd);};
 			UIManager.GetInstance().uiMsgBox.ShowWithAction(tip, UIManager.GetInstance().uiMsgBox.exitCallback);
 		}
 		else
@@ -105,7 +105,7 @@ internal class UIWinEmbattle : MyUIWidget
 			DataMngr.GetInstance().ChangePlayerHeart(-1);
 		}
 		
-		Game.GetInstance().ChangeState(2);
+		Game.GetInstance().ChangeState(GameStateEnum.Home);
 		
 		HideSelf();
 	}

@@ -93,7 +93,7 @@ class UIWinHome : MyUIWidget
             DataMngr.GetInstance().firstTime = false;
         }
         Battle.GetInstance().battleModeType = BattleModeType.Optimum;
-        Game.GetInstance().ChangeState(GameState.GameCustom);
+        Game.GetInstance().ChangeState(GameStateEnum.Battle);
         
 
     }
