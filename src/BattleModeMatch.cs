@@ -128,13 +128,13 @@ public class BattleModeMatch : BattleModeBase
 		List<CountryData> _datai = DataMngr.GetInstance ().GetPathNodesByOrder (countryData.order);
 
 		int _setCount = 0;
-		// This picks random cells until troopAmount distinct NoPath cells are targets. If
+		// This picks random cells until troopAmount distinct empty cells are targets. If
 		// troopAmount exceeds the cell count, the loop never ends.
 		while (targetSlots.Count < countryData.troopAmount) {
 			int _row = UnityEngine.Random.Range (0, countryData.maxRow);
 			int _col = UnityEngine.Random.Range (0, countryData.maxCol);
 			SquareSlot s = squareAboveSlots [_row, _col];
-			if (s.slotType != SlotType.NoPath || targetSlots.Contains (s)) {
+			if (s.slotType != SlotType.None || targetSlots.Contains (s)) {
 				continue;
 			}
 			targetSlots.Add (s);
@@ -160,7 +160,7 @@ public class BattleModeMatch : BattleModeBase
 		// Only free cells remain candidates. Targets are already marked, so traps and coins never
 		// start on a target.
 		foreach (SquareSlot s in squareAboveSlots) {
-			if (s.slotType == SlotType.NoPath) {
+			if (s.slotType == SlotType.None) {
 				_slotlist.Add (s);
 			}
 		}

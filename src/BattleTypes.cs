@@ -3,11 +3,9 @@
 /// </summary>
 public class SlotType
 {
-    public const int SlotTypeNone = 0;
-    public const int NoPath = 0;
-    public const int SlotTypeBullet = 1;
+    public const int None = 0;
     public const int Target = 1;
-    public const int SlotTypeHelp = 2;
+    public const int Help = 2;
     public const int Trap = 3;
 }
 

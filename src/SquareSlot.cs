@@ -42,7 +42,7 @@ public class SquareSlot
     public void Recall()
     {
         targetValue = 0;
-        slotType = (int)SlotType.SlotTypeNone;
+        slotType = SlotType.None;
 
         slotGo.SetActive(false);
     }
@@ -58,7 +58,7 @@ public class SquareSlot
         // Same cell layout as the bullets, so a slot and its piece line up.
         slotGo.transform.localPosition = new Vector3(col * Constant.Cell_WIDTH, row * Constant.Cell_WIDTH * -1, 0);
 
-        this.SetSlotType((int)SlotType.SlotTypeNone);
+        this.SetSlotType(SlotType.None);
 
         // Checkerboard: alternating alpha 0.9 and 0.8 by parity of row + col.
         if (row % 2 == 0)
@@ -76,26 +76,26 @@ public class SquareSlot
         targetValue = _value;
         slotType = _type;
 
-        if (_type == (int)SlotType.SlotTypeNone)
+        if (_type == SlotType.None)
         {
             symbol.spriteName = string.Empty;
         }
-        else if (_type == (int)SlotType.SlotTypeBullet)
+        else if (_type == SlotType.Target)
         {
             symbol.spriteName = string.Format("Element{0}", targetValue);
         }
-        else if (_type == (int)SlotType.SlotTypeHelp)
+        else if (_type == SlotType.Help)
         {
             symbol.spriteName = string.Empty;
         }
 
-        symbolBg.alpha = slotType == (int)SlotType.SlotTypeBullet ? 1 : 0;
+        symbolBg.alpha = slotType == SlotType.Target ? 1 : 0;
         symbol.MarkAsChanged();
     }
 
     public void SetSatusWithNoBullet()
     {
-        if (slotType != (int)SlotType.SlotTypeBullet)
+        if (slotType != SlotType.Target)
         {
             return;
         }
@@ -108,7 +108,7 @@ public class SquareSlot
 
     public void SetStatusWithBulletIn(bool _isMatch)
     {
-        if (slotType != (int)SlotType.SlotTypeBullet)
+        if (slotType != SlotType.Target)
         {
             return;
         }
