@@ -8,18 +8,12 @@ public enum MyUIType
 }
 
 /// <summary>
-/// Messages DataMngr sends; GameEvent names the same ids for the listeners.
+/// Messages DataMngr sends; listeners register for them by their int ids.
 /// </summary>
 public enum UIMsgEnum
 {
     PLAYER_HEART = 0,
     PASSED_LEVEL = 1,
-}
-
-public enum GameEvent
-{
-    ChangeHeart = UIMsgEnum.PLAYER_HEART,
-    PassedLevel = UIMsgEnum.PASSED_LEVEL,
 }
 
 /// <summary>

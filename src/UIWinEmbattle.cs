@@ -117,7 +117,7 @@ internal class UIWinEmbattle : MyUIWidget
 		labelCoin.text = DataMngr.GetInstance().playerInfo.coin.ToString();
 	}
 	
-	void ReceiveEventOnEvent(System.Object eventParam, Subject subject)
+	void ReceiveChangeHeart(System.Object eventParam, Subject subject)
 	{
 		int result = (int)eventParam;
 		
@@ -126,8 +126,9 @@ internal class UIWinEmbattle : MyUIWidget
 	
 	protected override void OnShowSelf()
 	{
-		// Event 0 carries a heart count as an int; any other payload type makes the cast throw.
-		RegisterEvent(0, ReceiveEventOnEvent);
+		// The heart message carries a heart count as an int; any other payload type makes the cast
+		// throw.
+		RegisterEvent((int)UIMsgEnum.PLAYER_HEART, ReceiveChangeHeart);
 		
 		labelCoin.text = "0";
 		
@@ -207,7 +208,7 @@ internal class UIWinEmbattle : MyUIWidget
 	protected override void OnHideSelf()
 	{
 		Game.GetInstance().observerCoin -= UpdateCoin;
-		UnregisterEvent(0, ReceiveEventOnEvent);
+		UnregisterEvent((int)UIMsgEnum.PLAYER_HEART, ReceiveChangeHeart);
 	}
 	
 	protected override bool OnRefresh()

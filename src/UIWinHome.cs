@@ -142,8 +142,8 @@ class UIWinHome : MyUIWidget
     }
     protected override void OnShowSelf()
     {
-        this.RegisterEvent((int)GameEvent.ChangeHeart, this.ReceiveChangeHeart);
-        this.RegisterEvent((int)GameEvent.PassedLevel, this.ReceivePassedLevel);
+        this.RegisterEvent((int)UIMsgEnum.PLAYER_HEART, this.ReceiveChangeHeart);
+        this.RegisterEvent((int)UIMsgEnum.PASSED_LEVEL, this.ReceivePassedLevel);
         NGUITools.SetActive(arrowTutorial.gameObject, DataMngr.GetInstance().firstTime);
         SetHeartStatus(DataMngr.GetInstance().playerInfo.heart);
         DataMngr.GetInstance().ChangePlayerHeart(0);
@@ -175,8 +175,8 @@ class UIWinHome : MyUIWidget
     {
         focusMapNode = null;
         Game.GetInstance().observerCoin -= UpdateCoin;
-        this.UnregisterEvent((int)GameEvent.ChangeHeart, this.ReceiveChangeHeart);
-        this.UnregisterEvent((int)GameEvent.PassedLevel, this.ReceivePassedLevel);
+        this.UnregisterEvent((int)UIMsgEnum.PLAYER_HEART, this.ReceiveChangeHeart);
+        this.UnregisterEvent((int)UIMsgEnum.PASSED_LEVEL, this.ReceivePassedLevel);
     }
     protected override bool OnRefresh()
     {

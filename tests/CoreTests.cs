@@ -20,8 +20,8 @@ public class CoreTests
         Listener passed = new Listener();
         subject.RegisterObserver(heart);
         subject.RegisterObserver(passed);
-        heart.Listen((int)GameEvent.ChangeHeart);
-        passed.Listen((int)GameEvent.PassedLevel);
+        heart.Listen((int)UIMsgEnum.PLAYER_HEART);
+        passed.Listen((int)UIMsgEnum.PASSED_LEVEL);
 
         subject.SendMsg(UIMsgEnum.PLAYER_HEART, 2);
         subject.SendMsg(UIMsgEnum.PLAYER_HEART, 1);
@@ -37,7 +37,7 @@ public class CoreTests
         Assert.Equal(new object[] { 2, 1, 0 }, heart.got);
 
         // Leaving takes effect after the frame's notifications are out.
-        heart.Forget((int)GameEvent.ChangeHeart);
+        heart.Forget((int)UIMsgEnum.PLAYER_HEART);
         subject.UnregisterObserver(passed);
         subject.SendMsg(UIMsgEnum.PLAYER_HEART, 3);
         subject.Update();
@@ -53,8 +53,8 @@ public class CoreTests
         first.handler = (p, s) => { first.got.Add(p); if ((int)p == 6) subject.SendMsg(UIMsgEnum.PLAYER_HEART, 7); };
         subject.RegisterObserver(first);
         subject.RegisterObserver(second);
-        first.Listen((int)GameEvent.ChangeHeart);
-        second.Listen((int)GameEvent.ChangeHeart);
+        first.Listen((int)UIMsgEnum.PLAYER_HEART);
+        second.Listen((int)UIMsgEnum.PLAYER_HEART);
         subject.SendMsg(UIMsgEnum.PLAYER_HEART, 6);
         subject.Update();
         subject.Update();
