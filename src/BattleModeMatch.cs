@@ -94,7 +94,7 @@ public class BattleModeMatch : BattleModeBase
 
 		// This centres the grid on 150-unit cells. For a 5x5 grid: 5*150/2 - 75 = 300, so the root
 		// sits at (-300, 300). The int division truncates for odd products, e.g. 3*150/2 = 225.
-		Vector3 _p = new Vector3 ((countryData.maxCol * 150 / 2 - 75) * -1, countryData.maxRow * 150 / 2 - 75, 0);
+		Vector3 _p = new Vector3 ((countryData.maxCol * Constant.Cell_WIDTH / 2 - 75) * -1, countryData.maxRow * Constant.Cell_WIDTH / 2 - 75, 0);
 		Battle.GetInstance ().squareRoot.transform.localPosition = _p;
 
 		// Reset must recall pooled objects before new slots are drawn from the pools. Otherwise

@@ -102,7 +102,7 @@ public class BattleModeOptimum : BattleModeBase
 		maxRow = countryData.maxRow;
 
 		// For this 5x5 grid, the root lands at (-300, 300).
-		Vector3 _p = new Vector3 ((countryData.maxCol * 150 / 2 - 75) * -1, countryData.maxRow * 150 / 2 - 75, 0);
+		Vector3 _p = new Vector3 ((countryData.maxCol * Constant.Cell_WIDTH / 2 - 75) * -1, countryData.maxRow * Constant.Cell_WIDTH / 2 - 75, 0);
 		Battle.GetInstance ().squareRoot.transform.localPosition = _p;
 
 		Reset ();
@@ -374,10 +374,10 @@ public class BattleModeOptimum : BattleModeBase
 			// Horizontal moves put the marker at x = 300, right of the row. Row 2 gives y = -300.
 			// Vertical moves put it below the column at y = -300.
 			_p.x = 300;
-			_p.y = _data.line * -150;
+			_p.y = _data.line * -Constant.Cell_WIDTH;
 		} else {
 			_p.y = -300;
-			_p.x = _data.line * 150;
+			_p.x = _data.line * Constant.Cell_WIDTH;
 		}
 
 		// The offset is in grid-local units, so it is converted through the grid root into world

@@ -83,7 +83,7 @@ public class BattleModeSurvive : BattleModeBase
 
         // Centres the board on squareRoot assuming 150-unit cells. Example: 6 columns gives x =
         // -(6*150/2 - 75) = -375.
-        Vector3 pos = new Vector3((countryData.maxCol * 150 / 2 - 75) * -1, countryData.maxRow * 150 / 2 - 75, 0);
+        Vector3 pos = new Vector3((countryData.maxCol * Constant.Cell_WIDTH / 2 - 75) * -1, countryData.maxRow * Constant.Cell_WIDTH / 2 - 75, 0);
         Battle.GetInstance().squareRoot.transform.localPosition = pos;
 
         // Pools must be recalled before new slots and bullets are taken from them, or the old

@@ -174,7 +174,7 @@ internal class UIWinEmbattle : MyUIWidget
 		temPos = Battle.GetInstance().squareRoot.transform.localPosition;
 		// Places the panel above the grid's last column, taking 150 per column; e.g. 4 columns put
 		// it 525 right of the grid origin.
-		temPos.x += 150 * Battle.GetInstance().battleMode.maxCol - 75;
+		temPos.x += Constant.Cell_WIDTH * Battle.GetInstance().battleMode.maxCol - 75;
 		temPos.y += 135;
 		
 		if(Battle.GetInstance().battleMode is BattleModeSurvive)
