@@ -61,8 +61,6 @@ public class AudioMngr {
     /// </summary>
     public void LoadData() {
         TextAsset audioText = Resources.Load("Data/AudioData") as TextAsset;
-        audioCFG = new Dictionary<string, string>();
-        // The empty dictionary made just above is replaced at once by the parsed one.
         audioCFG = JsonMapper.ToObject<Dictionary<string, string>>(audioText.text);
 
         audioData = new Dictionary<string, AudioClip>();

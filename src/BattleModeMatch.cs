@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System;
 
 /// <summary>
 /// Timed match mode. Slides whole rows or columns of coins, counts a match when a coin sits on a
@@ -417,7 +416,7 @@ public class BattleModeMatch : BattleModeBase
 			// set CheckMatch counted.
 			if (squareAboveSlots[s.row, s.col].targetValue == s.value) {
 				coinAnimCount++;
-				s.PlayCoinAnim(new Action<SquareBullet>(BattleEndAction), null);		
+				s.PlayCoinAnim(BattleEndAction, null);		
 			}
 		});
 	}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -315,7 +314,7 @@ public class BattleModeSurvive : BattleModeBase
                 {
                     // The bullet is recalled to the pool by RemoveCallBack only after its coin
                     // animation ends, not here.
-                    squareBullets[i].ObtainBullet(new Action<SquareBullet>(this.RemoveCallBack));
+                    squareBullets[i].ObtainBullet(this.RemoveCallBack);
                     squareBullets.RemoveAt(i);
                 }
             }

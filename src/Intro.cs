@@ -20,7 +20,7 @@ public class Intro : MonoBehaviour {
         this.codeGroup.AddComponent<Main>();
         this.codeGroup.AddComponent<MyAds>();
 
-        GameObject obj = Instantiate(Resources.Load("Scene/Seasons")) as GameObject;
+        Instantiate(Resources.Load("Scene/Seasons"));
 
 
         Game.GetInstance().ChangeState(GameStateEnum.CheckUpdate);

@@ -22,8 +22,7 @@ public class MyPool<T> where T : class, new()
     {
         if (m_objectStack.Count > 0)
         {
-            T obj = m_objectStack.Pop();
-            return obj;
+            return m_objectStack.Pop();
         }
         T classObj = new T();
         if (m_InitAction != null)

@@ -8,7 +8,6 @@ public class MyText {
 
     public void Init()
     {
-        mText = new Dictionary<string, string>();
         mText = LitJson.JsonMapper.ToObject<Dictionary<string, string>>(new LitJson.JsonReader(GlobalMngr.GetInstance().localizationData));
     }
 

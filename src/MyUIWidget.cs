@@ -285,7 +285,7 @@ abstract class MyUIWidget : Observer
 
     public void PlayDialogShowAnim()
     {
-        TweenScale tw = TweenScale.Begin(wgInstance, 5.0f, Vector3.one);
+        TweenScale.Begin(wgInstance, 5.0f, Vector3.one);
     }
     public void PlayDialogHideAnim()
     {

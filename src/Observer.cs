@@ -20,8 +20,7 @@ class Observer
     #region 注册，注销
     protected void RegisterEvent(int eventId, OnEvent eventFunc)
     {
-        EventOperation eventOp;
-        eventOp = new EventOperation();
+        EventOperation eventOp = new EventOperation();
         eventOp.eventId = eventId;
         eventOp.eventFunc = eventFunc;
         registerOpList.Add(eventOp);
@@ -29,8 +28,7 @@ class Observer
 
     protected void UnregisterEvent(int eventId, OnEvent eventFunc)
     {
-        EventOperation eventOp;
-        eventOp = new EventOperation();
+        EventOperation eventOp = new EventOperation();
         eventOp.eventId = eventId;
         eventOp.eventFunc = eventFunc;
         unregisterOpList.Add(eventOp);

@@ -62,7 +62,7 @@ public class SquareBomb
             bombSymbol.SetActive(false);
             bombExplode.SetActive(true);
 
-            GameObject boomEffect = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/ExpAnimator") as GameObject);
+            GameObject boomEffect = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/ExpAnimator"));
             boomEffect.transform.parent = bombExplode.transform;
             boomEffect.transform.localPosition = Vector3.zero;
             boomEffect.transform.localScale = Vector3.one;

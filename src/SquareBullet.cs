@@ -225,7 +225,7 @@ public class SquareBullet
         _copy.width = (int)(_copy.width * 0.95f);
         _copy.height = (int)(_copy.height * 0.95f);
         _copy.transform.position = this.symbol.transform.position;
-        _copy.transform.localEulerAngles = new Vector3(0f, 0f, (float)UnityEngine.Random.Range(0, 300));
+        _copy.transform.localEulerAngles = new Vector3(0f, 0f, UnityEngine.Random.Range(0, 300));
 
         TweenTransform tween = TweenTransform.Begin(_copy.gameObject, 0.5f, flyTarget == null ? UIManager.GetInstance().uiWinEmbattle.coinRef.transform : flyTarget.transform);
         // Staggers flights by 0.1s each, so index 4 lands last, about 0.9s after the start.

@@ -52,7 +52,7 @@ public class SquareSlot
         row = _row;
         col = _col;
 
-        this.slotGo.gameObject.SetActive(true);
+        this.slotGo.SetActive(true);
 
         slotGo.name = string.Format("Slot_{0}_{1}", row, col);
         // Same cell layout as the bullets, so a slot and its piece line up.

@@ -275,13 +275,11 @@ class UIDialogBattleEnd : MyUIWidget
         // Button order is the ad first, then challenge mode.
         List<MsgStruct> btnBuffers = new List<MsgStruct>();
 
-        MsgStruct  _ads;
-        _ads = new MsgStruct();
+        MsgStruct _ads = new MsgStruct();
         _ads.btnStr = UIManager.GetInstance().myText.GetText("btn_ads");
         _ads.mCallBack = _callback;
 
-        MsgStruct  _skipToChallenge;
-        _skipToChallenge = new MsgStruct();
+        MsgStruct _skipToChallenge = new MsgStruct();
         _skipToChallenge.btnStr = UIManager.GetInstance().myText.GetText("btn_skiptochallenge");
         _skipToChallenge.mCallBack = SkipToChallengeMode;
 

@@ -77,8 +77,8 @@ internal class UIDialogChallengeInfo : MyUIWidget
 		}
 		else
 		{
-			coinConsume =  (int)(400 * (value + 0.25f)); ; 
-			time = (int)(360 * (value + 0.25f)); ; 
+			coinConsume = (int)(400 * (value + 0.25f));
+			time = (int)(360 * (value + 0.25f));
 		}
 		
 		labelCoin.text = coinConsume.ToString();

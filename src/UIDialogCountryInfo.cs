@@ -23,8 +23,8 @@ internal class UIDialogCountryInfo : MyUIWidget
 		public GridItem(GameObject _go)
 		{
 			item = _go;
-			spriteItem = _go.transform.FindChild("Symbol").GetComponent<UISprite>() as UISprite;
-			spriteItemBg = _go.transform.FindChild("Bg").GetComponent<UISprite>() as UISprite;
+			spriteItem = _go.transform.FindChild("Symbol").GetComponent<UISprite>();
+			spriteItemBg = _go.transform.FindChild("Bg").GetComponent<UISprite>();
 		}
 		
 		public void UpdateItem(int _type)
@@ -90,7 +90,7 @@ internal class UIDialogCountryInfo : MyUIWidget
 		for (int i=0; i<16; ++i)
 		{
 			string formattor =  i < 10 ? "Item0{0}" : "Item{0}"; 
-			GameObject go = itemGrid.transform.FindChild(string.Format(formattor,i)).gameObject as GameObject;
+			GameObject go = itemGrid.transform.FindChild(string.Format(formattor,i)).gameObject;
 			if (go != null)
 				gridItems.Add(new GridItem(go));	
 		}
@@ -133,7 +133,7 @@ internal class UIDialogCountryInfo : MyUIWidget
 		// Battle settings are stored before the heart check so the ad reward path can start the
 		// same battle.
 		Battle.GetInstance().currentCountry = countryData;
-		Battle.GetInstance().isHardMode = diffMode == DiffMode.Normal ? false : true;
+		Battle.GetInstance().isHardMode = diffMode != DiffMode.Normal;
 		
 		// With no hearts left, the player is offered an ad or the coin challenge instead of
 		// entering.

@@ -73,12 +73,12 @@ internal class UIManager
 		widgets = new LinkedList<MyUIWidget> ();
 		uiRoot = GameObject.Find("UIRoot");
 		uiCamera = uiRoot.GetComponentInChildren<Camera>();
-		AudioMngr.GetInstance().SetBgAudioSource(uiCamera.GetComponent<AudioSource>() as AudioSource);
-		AudioMngr.GetInstance().SetCommonSoundContainer((GameObject.Find("CommonAudioSource") as GameObject).gameObject);
+		AudioMngr.GetInstance().SetBgAudioSource(uiCamera.GetComponent<AudioSource>());
+		AudioMngr.GetInstance().SetCommonSoundContainer(GameObject.Find("CommonAudioSource"));
 		GameObject.DontDestroyOnLoad(uiRoot);
-		camAbove = (GameObject.Find("CamAbove") as GameObject).GetComponent<Camera>();
+		camAbove = GameObject.Find("CamAbove").GetComponent<Camera>();
 		GameObject.DontDestroyOnLoad(camAbove);
-		camBelow = (GameObject.Find("CamBelow") as GameObject).GetComponent<Camera>();
+		camBelow = GameObject.Find("CamBelow").GetComponent<Camera>();
 		GameObject.DontDestroyOnLoad(camBelow);
 	}
 	
@@ -199,7 +199,7 @@ internal class UIManager
 	
 	public T CreateWidget<T>(MyUIType _type) where T : MyUIWidget, new()
 	{
-		return CreateWidget<T>((GameObject) null, _type);
+		return CreateWidget<T>(null, _type);
 	}
 
 	public T CreateWidget<T>(GameObject parent ,MyUIType _type) where  T : MyUIWidget, new()
@@ -213,7 +213,6 @@ internal class UIManager
 		T e = new T();	
 		if (!e.Init(parent,_type))
 		{
-			e = null;
 			return null;
 		}
 		

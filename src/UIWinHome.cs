@@ -276,7 +276,7 @@ class UIWinHome : MyUIWidget
             degreeMax = 0.02f;
             _delta.x = Mathf.Clamp(_delta.x, -1 * degreeMax * Screen.width, degreeMax * Screen.width);
         }
-        circle.transform.Rotate(circle.transform.forward * _delta.x / (float)Screen.width * -100f, Space.World);
+        circle.transform.Rotate(circle.transform.forward * _delta.x / Screen.width * -100f, Space.World);
     }
     public void DragEnd(GameObject _go)
     {
@@ -337,11 +337,7 @@ class UIWinHome : MyUIWidget
     }
     public void UnlockNewCountry(int _index)
     {
-        MapNode lastNode = null;
-
-        lastNode = FindMapNode(_index);
-
-        lastNode.SetPathStatus();
+        FindMapNode(_index).SetPathStatus();
     }
     void DrawPathLine()
     {
@@ -350,10 +346,9 @@ class UIWinHome : MyUIWidget
         {
             pathLine = Game.GetInstance().linePool.New();
         }
-        SquareLine squareLine = pathLine;
-        squareLine.ChangeParent(circle);
+        pathLine.ChangeParent(circle);
 
-        squareLine.SetLineRenderQueue(3000);
+        pathLine.SetLineRenderQueue(3000);
 
         int EDGE = 128;
         Vector3[] pos = new Vector3[EDGE + 1];
@@ -365,7 +360,7 @@ class UIWinHome : MyUIWidget
         }
         pos[EDGE] = pos[0];
 
-        squareLine.DrawLine(pos);
+        pathLine.DrawLine(pos);
     }
     public void SetCameraPosWithNode(MapNode _node, bool _doAction = false)
     {
