@@ -124,7 +124,7 @@ public class BattleModeMatch : BattleModeBase
 
 	private void GenTargetSlots()
 	{
-		List<CountryData> _datai = DataMngr.GetInstance ().GetPathNodesByOrder (countryData.order);
+		List<CountryData> _pathNodes = DataMngr.GetInstance ().GetPathNodesByOrder (countryData.order);
 
 		int _setCount = 0;
 		// This picks random cells until troopAmount distinct empty cells are targets. If
@@ -140,8 +140,8 @@ public class BattleModeMatch : BattleModeBase
 
 			// The first targets take the path nodes' resources in order. Once the list is used up,
 			// they draw random repeats. An empty node list throws here.
-			int _ri = _setCount < _datai.Count ? _datai [_setCount].rscIndex : _datai [UnityEngine.Random.Range (0, _datai.Count)].rscIndex;
-			s.SetSlotType (SlotType.Target, _ri);
+			int _rscIndex = _setCount < _pathNodes.Count ? _pathNodes [_setCount].rscIndex : _pathNodes [UnityEngine.Random.Range (0, _pathNodes.Count)].rscIndex;
+			s.SetSlotType (SlotType.Target, _rscIndex);
 
 			++_setCount;
 		}
@@ -218,7 +218,7 @@ public class BattleModeMatch : BattleModeBase
 				}
 			}
 			if (b == null) {
-				targetSlots[i].SetSatusWithNoBullet();
+				targetSlots[i].SetStatusWithNoBullet();
 			} else if (b.value != targetSlots[i].targetValue) {
 				targetSlots[i].SetStatusWithBulletIn(false);
 			} else {
@@ -302,12 +302,12 @@ public class BattleModeMatch : BattleModeBase
 		}
 
 		// Check.
-		int _cResult = CheckMatch ();
+		int _matchCount = CheckMatch ();
 
 		AudioMngr.GetInstance().PlayCommonAudio("sound_coin_move");
 
 		// Triggered bomb or match.
-		if (triggerBomb || _cResult == countryData.troopAmount) {
+		if (triggerBomb || _matchCount == countryData.troopAmount) {
 			ComputeResult ();
 			Game.GetInstance ().ChangeState (GameStateEnum.BattleEnd);
 		}

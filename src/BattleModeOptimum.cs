@@ -405,7 +405,7 @@ public class BattleModeOptimum : BattleModeBase
 				}
 			}
 			if (b == null) {
-				targetSlots[i].SetSatusWithNoBullet();
+				targetSlots[i].SetStatusWithNoBullet();
 			} else if (b.value != targetSlots[i].targetValue) {
 				targetSlots[i].SetStatusWithBulletIn(false);
 			} else {

@@ -415,26 +415,26 @@ class DataMngr : Subject {
         return _tempTable;
     }
 
-    private void CheckRight(int[,] _data, int _row, int _col, int _type, Hashtable _tabel) {
+    private void CheckRight(int[,] _data, int _row, int _col, int _type, Hashtable _table) {
         // The key is row and column with a separator, so row 1 col 12 and row 11 col 2 differ.
-        _tabel.Add(_row.ToString() + "_" + _col.ToString(), new CoordinateData(_row, _col));
+        _table.Add(_row.ToString() + "_" + _col.ToString(), new CoordinateData(_row, _col));
         int _right = _col + 1;
         if (_right < _data.GetLength(1)) {
             int _nextNum = _data[_row, _right];
             if (_nextNum != -1 && _nextNum == _data[_row, _col]) {
-                CheckRight(_data, _row, _right, _type, _tabel);
+                CheckRight(_data, _row, _right, _type, _table);
             }
         }
 
     }
 
-    private void CheckDown(int[,] _data, int _row, int _col, int _type, Hashtable _tabel) {
-        _tabel.Add(_row.ToString() + "_" + _col.ToString(), new CoordinateData(_row, _col));
+    private void CheckDown(int[,] _data, int _row, int _col, int _type, Hashtable _table) {
+        _table.Add(_row.ToString() + "_" + _col.ToString(), new CoordinateData(_row, _col));
         int _down = _row + 1;
         if (_down < _data.GetLength(0)) {
             int _nextNum = _data[_down, _col];
             if (_nextNum != -1 && _nextNum == _data[_row, _col]) {
-                CheckDown(_data, _down, _col, _type, _tabel);
+                CheckDown(_data, _down, _col, _type, _table);
             }
         }
     }

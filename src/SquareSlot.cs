@@ -93,7 +93,7 @@ public class SquareSlot
         symbol.MarkAsChanged();
     }
 
-    public void SetSatusWithNoBullet()
+    public void SetStatusWithNoBullet()
     {
         if (slotType != SlotType.Target)
         {

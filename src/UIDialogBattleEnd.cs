@@ -151,28 +151,28 @@ class UIDialogBattleEnd : MyUIWidget
             symbol.Value.SetActive(false);
         }
 
-        GameObject symbol2Name = null;
+        GameObject resultSymbol = null;
         if (Battle.GetInstance().battleResult == BattleResult.TriggerBomb)
         {
-            symbol2Name = battleResultSymbol[BattleResult.GameOver];
+            resultSymbol = battleResultSymbol[BattleResult.GameOver];
             labelTitle.text = UIManager.GetInstance().myText.GetText("BattleResultTriggerBomb");
             AudioMngr.GetInstance().PlayBgAudio("sound_game_over", false);
         }
         else if (Battle.GetInstance().battleResult == BattleResult.GameOver)
         {
-            symbol2Name = battleResultSymbol[BattleResult.GameOver];
+            resultSymbol = battleResultSymbol[BattleResult.GameOver];
             labelTitle.text = UIManager.GetInstance().myText.GetText("BattleResultGameOver");
             AudioMngr.GetInstance().PlayBgAudio("sound_game_over", false);
         }
         else if (Battle.GetInstance().battleResult == BattleResult.TimeIsUp)
         {
-            symbol2Name = battleResultSymbol[BattleResult.TimeIsUp];
+            resultSymbol = battleResultSymbol[BattleResult.TimeIsUp];
             labelTitle.text = UIManager.GetInstance().myText.GetText("BattleResultTimeIsUp");
             AudioMngr.GetInstance().PlayBgAudio("sound_game_over", false);
         }
         else if (Battle.GetInstance().battleResult == BattleResult.MissionClear)
         {
-            symbol2Name = battleResultSymbol[BattleResult.MissionClear];
+            resultSymbol = battleResultSymbol[BattleResult.MissionClear];
             labelTitle.text = UIManager.GetInstance().myText.GetText("BattleResultMissionClear");
             AudioMngr.GetInstance().PlayBgAudio("sound_mission_clear", false);
 
@@ -195,7 +195,7 @@ class UIDialogBattleEnd : MyUIWidget
         }
         else if (Battle.GetInstance().battleResult == BattleResult.Complete)
         {
-            symbol2Name = battleResultSymbol[BattleResult.Complete];
+            resultSymbol = battleResultSymbol[BattleResult.Complete];
             labelTitle.text = UIManager.GetInstance().myText.GetText("BattleResultComplete");
             AudioMngr.GetInstance().PlayBgAudio("sound_level_complete", false);
         }
@@ -213,9 +213,9 @@ class UIDialogBattleEnd : MyUIWidget
         }
 
         // Stays null when battleResult matches no branch above, so no banner is shown.
-        if (symbol2Name != null)
+        if (resultSymbol != null)
         {
-            symbol2Name.SetActive(true);
+            resultSymbol.SetActive(true);
         }
 
         AudioMngr.GetInstance().PlayCommonAudio("sound_coin_move");

@@ -85,7 +85,7 @@ internal class UIDialogChallengeInfo : MyUIWidget
 		labelTime.text = time == 0 ? UIManager.GetInstance().myText.GetText("ui_tips_18") : string.Format("{0}s",time);
 	}
 
-	// Life Cicle
+	// Life Cycle
 	
 	protected override void OnShowSelf()
 	{

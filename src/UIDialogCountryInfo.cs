@@ -54,7 +54,7 @@ internal class UIDialogCountryInfo : MyUIWidget
 	private DiffMode diffMode;
 	private MissionStatus missionStatus;
 	
-	private GameObject cotainerElem;
+	private GameObject containerElem;
 	private UIGrid itemGrid;
 	private List<GridItem> gridItems;
 	
@@ -83,14 +83,14 @@ internal class UIDialogCountryInfo : MyUIWidget
 		btnExit = wgInstance.transform.FindChild("BtnExit").GetComponent<UIButton>();
 		EventDelegate.Set(btnExit.onClick, OnClickBtnExit);
 
-		cotainerElem = wgInstance.transform.FindChild("ContainerElem").gameObject;
-		itemGrid = cotainerElem.transform.FindChild("Grid").GetComponent<UIGrid>();
+		containerElem = wgInstance.transform.FindChild("ContainerElem").gameObject;
+		itemGrid = containerElem.transform.FindChild("Grid").GetComponent<UIGrid>();
 		gridItems = new List<GridItem>();
 		// Looks up at most 16 slots, named Item00..Item15 under the grid.
 		for (int i=0; i<16; ++i)
 		{
-			string formattor =  i < 10 ? "Item0{0}" : "Item{0}"; 
-			GameObject go = itemGrid.transform.FindChild(string.Format(formattor,i)).gameObject;
+			string format =  i < 10 ? "Item0{0}" : "Item{0}"; 
+			GameObject go = itemGrid.transform.FindChild(string.Format(format,i)).gameObject;
 			if (go != null)
 				gridItems.Add(new GridItem(go));	
 		}
@@ -197,7 +197,7 @@ internal class UIDialogCountryInfo : MyUIWidget
 		}
 	}
 	
-	// Life Cicle
+	// Life Cycle
 	
 	protected override void OnShowSelf()
 	{
@@ -278,19 +278,19 @@ internal class UIDialogCountryInfo : MyUIWidget
 	
 	private void ShowObtainHeartDialog()
 	{
-		List<MsgStruct> struts = new List<MsgStruct>();
+		List<MsgStruct> msgStructs = new List<MsgStruct>();
 		
-		MsgStruct strutView = new MsgStruct();
-		strutView.btnStr = UIManager.GetInstance().myText.GetText("btn_ads");
-		strutView.mCallBack = ViewAdsAction;
+		MsgStruct structView = new MsgStruct();
+		structView.btnStr = UIManager.GetInstance().myText.GetText("btn_ads");
+		structView.mCallBack = ViewAdsAction;
 		
-		MsgStruct strutSkip = new MsgStruct();
-		strutSkip.btnStr = UIManager.GetInstance().myText.GetText("btn_skiptochallenge");
-		strutSkip.mCallBack = SkipToChallengeMode;
+		MsgStruct structSkip = new MsgStruct();
+		structSkip.btnStr = UIManager.GetInstance().myText.GetText("btn_skiptochallenge");
+		structSkip.mCallBack = SkipToChallengeMode;
 		
-		struts.Add(strutView);
-		struts.Add(strutSkip);
-		UIManager.GetInstance().uiMsgBox.ShowWithStruct(UIManager.GetInstance().myText.GetText("ui_tips_06"), struts);
+		msgStructs.Add(structView);
+		msgStructs.Add(structSkip);
+		UIManager.GetInstance().uiMsgBox.ShowWithStruct(UIManager.GetInstance().myText.GetText("ui_tips_06"), msgStructs);
 	}
 	
 	private void ViewAdsAction()

@@ -17,7 +17,7 @@ internal class UIInputBlock : MyUIWidget
 		return true;
 	}
 	
-	// Life Cicle
+	// Life Cycle
 	
 	protected override void OnShowSelf()
 	{

@@ -371,8 +371,8 @@ internal class UIWinEmbattle : MyUIWidget
 		
 		// The target is in world space and is converted into the parent's local space, which
 		// TweenPosition uses.
-		TweenPosition temBehind = TweenPosition.Begin(temCoin.gameObject, 0.35f, temCoin.transform.parent.InverseTransformPoint(_target));
-		temBehind.SetOnFinished(()=>
+		TweenPosition tween = TweenPosition.Begin(temCoin.gameObject, 0.35f, temCoin.transform.parent.InverseTransformPoint(_target));
+		tween.SetOnFinished(()=>
 		{
 			// The callback runs before the flying copy is destroyed, with the slot index it came
 			// from.

@@ -29,7 +29,7 @@ class UIWinHome : MyUIWidget
     private SquareLine pathLine;
     public UIToggle toggleRecord;
     //拖动circle
-    private float dragDuration;
+    private float dragStartTime;
     private Vector2 dragStartPoint;
     protected override bool OnInit(GameObject parent)
     {
@@ -264,14 +264,14 @@ class UIWinHome : MyUIWidget
 
     public void DragStart(GameObject _go)
     {
-        dragDuration = Time.timeSinceLevelLoad;
+        dragStartTime = Time.timeSinceLevelLoad;
         dragStartPoint = UICamera.currentTouch.pos;
     }
 
     public void Drag(GameObject _go, Vector2 _delta)
     {
         float degreeMax = 0f;
-        if (Time.timeSinceLevelLoad - dragDuration <= 0.3f)
+        if (Time.timeSinceLevelLoad - dragStartTime <= 0.3f)
         {
             degreeMax = 0.02f;
             _delta.x = Mathf.Clamp(_delta.x, -1 * degreeMax * Screen.width, degreeMax * Screen.width);
@@ -281,7 +281,7 @@ class UIWinHome : MyUIWidget
     public void DragEnd(GameObject _go)
     {
         MapNode lastNode = null;
-        if (Time.timeSinceLevelLoad - dragDuration <= 0.3f)
+        if (Time.timeSinceLevelLoad - dragStartTime <= 0.3f)
         {
             MoveDir dir = MoveDir.none;
             Vector2 dragEndPoint = UICamera.currentTouch.pos;
